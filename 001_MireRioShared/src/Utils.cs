@@ -1,0 +1,54 @@
+using System;
+using System.Net.Http;
+using System.Security.Cryptography.X509Certificates;
+using System.Net.Security;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+
+namespace MireRio.Shared
+{
+    public class Utils
+    {        
+        /// <summary>
+        /// Checks reachability with a HEAD request and returns whether it got a 2xx response, plus
+        /// the status or error text on failure.
+        /// </summary>
+        public static async Task<Tuple<bool,string>> IsHostOnline(string hostname)
+        {
+            bool online = false;
+            string message = "Invalid status code: ";
+
+            try
+            {
+                HttpClientHandler handler = new HttpClientHandler();
+
+                using (var client = new HttpClient(handler))
+                {
+                    var me = new ProductInfoHeaderValue("TFScraperCheck", "1.0");
+                    client.DefaultRequestHeaders.UserAgent.Add(me);
+
+                    // HEAD fetches headers only, so no response body is downloaded.
+                    var httpResponse = await client.SendAsync(new HttpRequestMessage(HttpMethod.Head, hostname));
+                    if (httpResponse.IsSuccessStatusCode)
+                    {
+                        online = true;
+                    }
+                    else
+                    {
+                        // The enum name is appended, giving e.g. "Invalid status code: NotFound"
+                        // for a 404.
+                        message += httpResponse.StatusCode.ToString();
+                    }
+                }
+            }
+            catch (System.Exception ex)
+            {
+                // Malformed addresses and network failures end up here, so the error text replaces
+                // the status prefix.
+                message = ex.Message;
+            }
+
+            return new Tuple<bool, string>(online, message);
+        }
+    }
+}
