@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace MireRio.Shared
 {
-    public class Utils
+    public partial class Utils
     {        
         /// <summary>
         /// Checks reachability with a HEAD request and returns whether it got a 2xx response, plus
