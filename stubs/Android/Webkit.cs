@@ -90,7 +90,7 @@ namespace Android.Webkit
         }
 
         // Host side: the page's file input (capture asks for the camera).
-        public bool ShowFileChooser(bool capture) =>
+        public void ShowFileChooser(bool capture) =>
             chrome.OnShowFileChooser(this, new PageFiles(), new WebChromeClient.FileChooserParams { IsCaptureEnabled = capture });
 
         private class PageFiles : IValueCallback
