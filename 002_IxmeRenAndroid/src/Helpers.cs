@@ -185,6 +185,7 @@ namespace IxmeRen.Android
         {
             if (_checkConnectionProcessing) return;
             if (!MyGlobals.AppIsInForegroundMode) return;
+            _checkConnectionProcessing = true;
             Tuple<bool, string> hostOnline = await Utils.IsHostOnline("https://mobile.mirerio.com/check/index");
             RunOnUiThread(() =>
             {
@@ -196,13 +197,12 @@ namespace IxmeRen.Android
                         if (_webView.Url.IndexOf("app.mirerio.com", StringComparison.OrdinalIgnoreCase) != -1) return;
                         if (_webView.Url.IndexOf("go.mirerio.com", StringComparison.OrdinalIgnoreCase) != -1) return;
                     }
-                    _checkConnectionProcessing = true;
                     if (hostOnline.Item1 == false)
                     {
                         _checkConnectionCount++;
                         if (_checkConnectionCount >= 3)
                         {
-                            if (_webView.Url.IndexOf("StaticOffline.html", StringComparison.OrdinalIgnoreCase) == -1)
+                            if ((_webView.Url ?? string.Empty).IndexOf("StaticOffline.html", StringComparison.OrdinalIgnoreCase) == -1)
                             {
                                 _checkConnectionCount = 0;
                                 ChangeStaticPage();
@@ -226,7 +226,7 @@ namespace IxmeRen.Android
                     else
                     {
                         _checkConnectionCount = 0;
-                        if (_webView.Url.IndexOf("StaticOffline.html", StringComparison.OrdinalIgnoreCase) > -1)
+                        if ((_webView.Url ?? string.Empty).IndexOf("StaticOffline.html", StringComparison.OrdinalIgnoreCase) > -1)
                         {
                             _webView.LoadUrl("https://mobile.mirerio.com/home/index/?id=connected");
                         }
@@ -235,7 +235,10 @@ namespace IxmeRen.Android
                 catch (Exception)
                 {
                 }
-                _checkConnectionProcessing = false;
+                finally
+                {
+                    _checkConnectionProcessing = false;
+                }
             });
         }
 
@@ -313,6 +316,7 @@ namespace IxmeRen.Android
 
             MyGlobals.AppLoaded = true;
             MyGlobals.AppIsInForegroundMode = true;
+            _NSTimer?.Dispose();
             _NSTimer = new System.Threading.Timer(_ => CheckConnection(), null, 0, 20000);
         }
 

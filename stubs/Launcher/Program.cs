@@ -44,7 +44,6 @@ for (string line; (line = Console.ReadLine()) != null && line != "quit";)
                 case "back": activity.OnBackPressed(); break;
                 case "restart":
                     activity.Pause();
-                    MainActivity._NSTimer.Dispose();
                     activity = new MainActivity();
                     activity.Launch(new Intent(Intent.ActionMain));
                     break;

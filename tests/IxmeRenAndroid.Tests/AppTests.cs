@@ -76,7 +76,7 @@ namespace IxmeRen.Android.Tests
             Utils.SetWebView(server.Url, activity);
             MainActivity._checkConnectionCount = 1;
             check.Invoke(activity, null);
-            Until(() => MainActivity._checkConnectionCount == 2);
+            Until(() => MainActivity._checkConnectionCount == 2 && !MainActivity._checkConnectionProcessing);
             Assert.Equal(server.Url, activity._webView.Url);
             Assert.Null(AlertDialog.Shown);
 
