@@ -89,7 +89,7 @@ namespace IxmeRen.Android
         public int FILECHOOSER_RESULTCODE = 1;
         public int REQUESTCAMERA_RESULTCODE = 2;
         public static bool _checkConnectionProcessing = false;
-        public static System.Threading.Timer _NSTimer;
+        public static System.Threading.Timer _checkConnectionTimer;
         public static int _checkConnectionCount = 0;
         public static bool _checkConnectionDialogShown = false;
 
@@ -316,8 +316,8 @@ namespace IxmeRen.Android
 
             MyGlobals.AppLoaded = true;
             MyGlobals.AppIsInForegroundMode = true;
-            _NSTimer?.Dispose();
-            _NSTimer = new System.Threading.Timer(_ => CheckConnection(), null, 0, 20000);
+            _checkConnectionTimer?.Dispose();
+            _checkConnectionTimer = new System.Threading.Timer(_ => CheckConnection(), null, 0, 20000);
         }
 
         private void CheckAndSetRegistrationCookie()

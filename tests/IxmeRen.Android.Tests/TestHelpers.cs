@@ -25,7 +25,7 @@ namespace IxmeRen.Android.Tests
             AlertDialog.Shown = null;
             var activity = new MainActivity();
             activity.Launch(intent ?? new Intent(Intent.ActionMain));
-            MainActivity._NSTimer.Dispose();
+            MainActivity._checkConnectionTimer.Dispose();
             return activity;
         }
 
