@@ -1,7 +1,5 @@
 using System;
 using System.Net.Http;
-using System.Security.Cryptography.X509Certificates;
-using System.Net.Security;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
@@ -20,12 +18,9 @@ namespace MireRio.Shared
 
             try
             {
-                HttpClientHandler handler = new HttpClientHandler();
-
-                using (var client = new HttpClient(handler))
+                using (var client = new HttpClient())
                 {
-                    var me = new ProductInfoHeaderValue("TFScraperCheck", "1.0");
-                    client.DefaultRequestHeaders.UserAgent.Add(me);
+                    client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue("TFScraperCheck", "1.0"));
 
                     // HEAD fetches headers only, so no response body is downloaded.
                     var httpResponse = await client.SendAsync(new HttpRequestMessage(HttpMethod.Head, hostname));
