@@ -159,8 +159,7 @@ namespace IxmeRen.Android
         protected string GetSetting(string key)
         {
             var prefs = this.GetSharedPreferences("userdetails", FileCreationMode.Private);
-            string mydata = prefs.GetString(key, string.Empty);
-            return mydata;
+            return prefs.GetString(key, string.Empty);
         }
 
         protected override void OnPause()
@@ -192,7 +191,7 @@ namespace IxmeRen.Android
                 try
                 {
                     Utils.WriteDateTimeToCookie(this);
-                    if (_webView.Url != null && !string.IsNullOrEmpty(_webView.Url))
+                    if (!string.IsNullOrEmpty(_webView.Url))
                     {
                         if (_webView.Url.IndexOf("app.mirerio.com", StringComparison.OrdinalIgnoreCase) != -1) return;
                         if (_webView.Url.IndexOf("go.mirerio.com", StringComparison.OrdinalIgnoreCase) != -1) return;
@@ -443,12 +442,11 @@ namespace IxmeRen.Android
         const string CHANNEL_ID2 = "my_channel_02";
         const string PreferencesKey = "userdetails";
 
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string refreshedToken)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(refreshedToken);
             try
             {
-                var refreshedToken = p0;
                 Log.Info(TAG, "Refreshed token: " + refreshedToken);
 
                 Utils.WriteRegistrationIdToCookie(refreshedToken, MyGlobals.MainActivtityInstance);
@@ -483,7 +481,7 @@ namespace IxmeRen.Android
 
             if (MyGlobals.AppIsInForegroundMode)//only raise a notification on a foreground app
             {
-                ((Activity)MyGlobals.MainActivtityInstance).RunOnUiThread(() =>
+                MyGlobals.MainActivtityInstance.RunOnUiThread(() =>
                 {
                     var alert1 = new AlertDialog.Builder(MyGlobals.MainActivtityInstance);
                     alert1.SetTitle(title);
