@@ -376,20 +376,20 @@ namespace IxmeRen.Android
         private bool CheckAndRequestPermissions()
         {
             var listPermissionsNeeded = new List<string>();
-            var p1 = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.WriteExternalStorage);
-            var p2 = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.Camera);
-            if (p1 != Permission.Granted)
+            var storagePermission = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.WriteExternalStorage);
+            var cameraPermission = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.Camera);
+            if (storagePermission != Permission.Granted)
             {
                 listPermissionsNeeded.Add(global::Android.Manifest.Permission.WriteExternalStorage);
             }
-            if (p2 != Permission.Granted)
+            if (cameraPermission != Permission.Granted)
             {
                 listPermissionsNeeded.Add(global::Android.Manifest.Permission.Camera);
             }
             if ((int)Build.VERSION.SdkInt >= 33) // check permission for api33+
             {
-                var p3 = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.PostNotifications);
-                if (p3 != Permission.Granted)
+                var notificationPermission = ContextCompat.CheckSelfPermission(this, global::Android.Manifest.Permission.PostNotifications);
+                if (notificationPermission != Permission.Granted)
                 {
                     listPermissionsNeeded.Add(global::Android.Manifest.Permission.PostNotifications);
                 }
